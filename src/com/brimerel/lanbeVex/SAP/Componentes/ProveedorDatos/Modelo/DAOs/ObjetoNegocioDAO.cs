@@ -846,10 +846,9 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
                         }
                     }
 
-                    // Only the first direct child is visited, because the loop returns on its
-                    // first pass.
+                    // Every direct child is visited.
                     foreach (INode<ObjetoVO> nodo in unosObjetos.DirectChildren.Nodes) {
-                        return ObtenerValoresPropiedades(nodo, unDataSetSincronizacion, unArbol);
+                        ObtenerValoresPropiedades(nodo, unDataSetSincronizacion, unArbol);
                     }
                 }
             }
@@ -901,9 +900,8 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
             unaLista = ObtenerObjetosNivel(unaSincronizacion.Objetos, indice++, unObjeto.Nombre);
             foreach (ObjetoVO item in unaLista) {
                 INode<ObjetoVO> unNodo2 = unNodoPadre.AddChild(item);
-                // The level number is increased per sibling, so the second child at level 1 looks
-                // for its own children at level 3 rather than level 2.
-                AdicionarNodosArbol(unNodo2, unaSincronizacion.Objetos, indice++, item.Nombre);
+                // Every child at level 1 looks for its own children at level 2.
+                AdicionarNodosArbol(unNodo2, unaSincronizacion.Objetos, indice, item.Nombre);
                 unNodo2 = null;
             }
             return unArbolObjetos;
@@ -914,7 +912,7 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
             unaLista = ObtenerObjetosNivel(unosObjetos, unNivel++, unNombre);
             foreach (ObjetoVO item in unaLista) {
                 INode<ObjetoVO> unNodo2 = unNodo.AddChild(item);
-                AdicionarNodosArbol(unNodo2, unosObjetos, unNivel++, item.Nombre);
+                AdicionarNodosArbol(unNodo2, unosObjetos, unNivel, item.Nombre);
                 unNodo2 = null;
             }
         }
