@@ -45,7 +45,7 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.GeneradorCodigo.Modelo.Controlad
                     unosCampos.AppendLine("        private " + unCampo.Tipo + " " + unCampo.Nombre + ";");
                     unaCreacion.AppendLine("            this." + unCampo.Nombre + " = (" + unCampo.Tipo + ")ConexionVO.Compania.GetBusinessObject(SAPbobsCOM.BoObjectTypes." + unCampo.Objeto + ");");
                 }
-                using (StreamReader unLector = new StreamReader(typeof(Controlador).Assembly.GetManifestResourceStream("Plantilla.cs.txt")))
+                using (StreamReader unLector = new StreamReader(typeof(Controlador).Assembly.GetManifestResourceStream("Plantilla.txt")))
                 {
                     unCodigo = unLector.ReadToEnd();
                 }

@@ -756,7 +756,8 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
                                             error = true;
                                             throw new Exception("El valor para la propiedad " + item.Nombre + " es de carácter obligatorio y no existe ningún valor para la línea " + i);
                                         }
-                                        item.Valor = item.ValorDefecto;
+                                        // The default takes the empty value's place, where the conversion below reads it.
+                                        unaTabla.Select("NombreColumna = '" + item.PropiedadAsociada.Nombre + "'")[0][1] = item.ValorDefecto;
                                     }
                                 }
                                 // The valid value is first converted to its enumeration value; if
@@ -811,7 +812,8 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
                                             error = true;
                                             throw new Exception("El valor para la propiedad " + item.Nombre + " es de carácter obligatorio y no existe ningún valor");
                                         }
-                                        item.Valor = item.ValorDefecto;
+                                        // The default takes the empty value's place, where the conversion below reads it.
+                                        unaTabla.Select("NombreColumna = '" + item.PropiedadAsociada.Nombre + "'")[0][1] = item.ValorDefecto;
                                     }
                                 }
                             }
