@@ -291,6 +291,8 @@ namespace Pruebas
             Assert.True(File.Exists(unaCarpeta + "SAPB1/oItems.dll"));
             ConWrapperGenerado();
             Assert.Equal((string)AppDomain.CurrentDomain.GetData("Resultado"), unResultado);
+            Directory.Delete(unaCarpeta, true);
+            File.Delete(unaPreparacion.ConfigurationFile);
         }
 
         /// <summary>User fields, an item added and read back from SAP into the external database.</summary>
@@ -302,7 +304,6 @@ namespace Pruebas
                 + " " + Controlador.Sincronizar(Apoyo.Articulo("ART-ADD", unCodigo, "Tornillo", "01", "02"))["Resultado"];
             Items unArticulo = (Items)Apoyo.ObjetoSap(BoObjectTypes.oItems);
             unArticulo.GetByKey(unCodigo);
-            unArticulo.Update();
             Apoyo.DesdeSap("oItems", "ART-SAP-UPD", "ItemCode", unCodigo);
             unResultado += " " + Apoyo.DesdeSap("oItems", "ART-SAP-UPD", "ItemCode", unCodigo) + " " + string.Join(",", Almacenes(unArticulo))
                 + " " + string.Join(",", Apoyo.Filas("ALMACENES", "ALMACEN", unCodigo)) + " " + string.Join(",", Apoyo.Filas("CONTEOS", "CICLO", unCodigo).Count);
