@@ -3,6 +3,7 @@ namespace Pruebas
     using System;
     using System.Collections;
     using System.Collections.Generic;
+    using System.Data;
     using System.IO;
     using System.Linq;
     using System.Xml;
@@ -67,6 +68,14 @@ namespace Pruebas
             Assert.Equal("true", Controlador.Sincronizar(Apoyo.Articulo("ART-DEL", unCodigo, "", "01"))["Resultado"]);
             Assert.False(((Items)Apoyo.ObjetoSap(BoObjectTypes.oItems)).GetByKey(unCodigo));
             Assert.Contains("ART-DEL\tART-1\tDelete\tHACIASAP\tTrue\tItemCode=" + unCodigo, Apoyo.UltimoLog());
+
+            // A key name padded with spaces still finds the line tables
+            DataSet unCambio = Apoyo.Articulo("ART-ADD", unCodigo + "P", "Tuerca", "01", "02");
+            unCambio.Tables[0].Rows[0][2] = "ItemCode  ";
+            Assert.Equal("true", Controlador.Sincronizar(unCambio)["Resultado"]);
+            unArticulo = (Items)Apoyo.ObjetoSap(BoObjectTypes.oItems);
+            unArticulo.GetByKey(unCodigo + "P");
+            Assert.Equal(new[] { "01", "02" }, Almacenes(unArticulo));
         }
 
         [Fact]
@@ -108,8 +117,12 @@ namespace Pruebas
             Assert.Equal("Acme", unaTabla.Name);
             Assert.Equal("CO", unaTabla.UserFields.Fields.Item("U_Pais").Value);
 
+            // What SAP refuses fails the change: a code added twice, a code removed twice
+            Assert.Equal("false", Controlador.Sincronizar(Apoyo.Cambio("MARCAS", "MAR-ADD", "Code", unCodigo)
+                .Valores("MARCAS-Code", null, "CODIGO", unCodigo, "NOMBRE", "Otra", "PAIS", "PE"))["Resultado"]);
             Assert.Equal("true", Controlador.Sincronizar(Apoyo.Cambio("MARCAS", "MAR-DEL", "Code", unCodigo))["Resultado"]);
             Assert.False(ConexionVO.Compania.UserTables.Item("MARCAS").GetByKey(unCodigo));
+            Assert.Equal("false", Controlador.Sincronizar(Apoyo.Cambio("MARCAS", "MAR-DEL", "Code", unCodigo))["Resultado"]);
         }
 
         [Fact]
@@ -124,10 +137,14 @@ namespace Pruebas
         public void HaciaSapUnValorObligatorioVacioTomaSuDefectoYFallaSinEl()
         {
             string unCodigo = "HO-" + C;
-            Assert.Equal("true", Controlador.Sincronizar(Apoyo.Articulo("ART-ADD", unCodigo, "", "01"))["Resultado"]);
+            Assert.Equal("true", Controlador.Sincronizar(Apoyo.Cambio("ARTICULOS", "ART-ADD", "ItemCode", unCodigo)
+                .Valores("ARTICULOS-ItemCode", null, "CODIGO", unCodigo, "NOMBRE", "", "FUENTE", "Pruebas")
+                .Valores("PRECIOS-ItemCode-1", "1", "LISTA", "", "PRECIO", "7.25")
+                .Valores("ALMACENES-ItemCode-1", "1", "ALMACEN", "01"))["Resultado"]);
             Items unArticulo = (Items)Apoyo.ObjetoSap(BoObjectTypes.oItems);
             unArticulo.GetByKey(unCodigo);
             Assert.Equal("Sin nombre", unArticulo.ItemName);
+            Assert.Equal(1, unArticulo.PriceList.PriceList);
 
             // CardType's default is converted through its enum too
             Assert.Equal("true", Controlador.Sincronizar(Apoyo.Cambio("SOCIOS", "SOC-ADD", "CardCode", unCodigo)
@@ -240,6 +257,15 @@ namespace Pruebas
             // A key that arrives under its other configured name is the item's own
             Assert.True(Apoyo.DesdeSap("oItems", "ART-SAP-ADD", "Articulo", unCodigo));
             Assert.Equal(new[] { "01", "02" }, Apoyo.Filas("ALMACENES", "ALMACEN", unCodigo));
+
+            // An update whose insert fails (a name too long for its column) keeps the old rows
+            Items unArticulo = (Items)Apoyo.ObjetoSap(BoObjectTypes.oItems);
+            unArticulo.GetByKey(unCodigo);
+            unArticulo.ItemName = new string('x', 101);
+            unArticulo.Update();
+            Assert.ThrowsAny<Exception>(() => Apoyo.DesdeSap("oItems", "ART-SAP-UPD", "ItemCode", unCodigo));
+            Assert.Equal(new[] { "Sin nombre" }, Apoyo.Filas("ARTICULOS", "NOMBRE", unCodigo));
+            Assert.Equal(new[] { "C01", "C02" }, Apoyo.Filas("CONTEOS", "CICLO", unCodigo));
 
             // A key whose marker path leaves the Validacion folder is refused
             unError = Assert.ThrowsAny<Exception>(() => Apoyo.DesdeSap("oItems", "ART-SAP-ADD", "ItemCode", @"\..\..\" + unCodigo));

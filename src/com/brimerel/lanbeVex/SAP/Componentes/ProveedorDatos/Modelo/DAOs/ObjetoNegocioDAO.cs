@@ -65,10 +65,23 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
                     ObtenerValoresPropiedades(unArbolObjetos, unasPropiedades);
                     if (unObjeto.Actualizar) {
                         // An update is carried out as delete then insert on the external side,
-                        // each in its own transaction, so a failure inside Adicionar leaves the
-                        // rows already deleted.
-                        Borrar(unaSincronizacion, unObjeto, unasPropiedades, unArbolObjetos);
-                        Adicionar(unaSincronizacion, unObjeto, unasPropiedades, unArbolObjetos);
+                        // both in one transaction, so a failure inside Adicionar leaves the
+                        // rows as they were.
+                        OdbcConnection unaConexion = new OdbcConnection(unaSincronizacion.FuenteDatos.CadenaConexion);
+                        unaConexion.Open();
+                        OdbcTransaction unaTransaccion = unaConexion.BeginTransaction();
+                        try {
+                            Borrar(unaSincronizacion, unObjeto, unasPropiedades, unArbolObjetos, unaTransaccion);
+                            Adicionar(unaSincronizacion, unObjeto, unasPropiedades, unArbolObjetos, unaTransaccion);
+                            unaTransaccion.Commit();
+                        }
+                        catch (Exception ex) {
+                            unaTransaccion.Rollback();
+                            throw ex;
+                        }
+                        finally {
+                            unaConexion.Close();
+                        }
                     }
                     else if (unObjeto.Adicionar) {
                         Adicionar(unaSincronizacion, unObjeto, unasPropiedades, unArbolObjetos);
@@ -121,8 +134,12 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
             }
         }
 
-        private static void Adicionar(SincronizacionVO unaSincronizacion, ObjetoVO unObjeto, Dictionary<string, object> unasPropiedades, ITree<ObjetoVO> unArbolObjetos) {
-            OdbcConnection unaConexion = new OdbcConnection(unaSincronizacion.FuenteDatos.CadenaConexion);
+        /// <summary>
+        /// Inserts the root row and its children in one transaction; with unaTransaccion, the
+        /// transaction of an update, they are inserted in it and the update ends it.
+        /// </summary>
+        private static void Adicionar(SincronizacionVO unaSincronizacion, ObjetoVO unObjeto, Dictionary<string, object> unasPropiedades, ITree<ObjetoVO> unArbolObjetos, OdbcTransaction unaTransaccion = null) {
+            OdbcConnection unaConexion = unaTransaccion != null ? unaTransaccion.Connection : new OdbcConnection(unaSincronizacion.FuenteDatos.CadenaConexion);
             OdbcCommand unComando;
             string unaCadena;
             string unaCadenaColumnas;
@@ -131,8 +148,8 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
             List<object> unosValoresLlave;
             PropiedadVO unaPropiedad, unaPropiedadAux, unaPropiedadAux2; 
             try {
-                unaConexion.Open();
-                OdbcTransaction transaccion = unaConexion.BeginTransaction();
+                if (unaTransaccion == null) unaConexion.Open();
+                OdbcTransaction transaccion = unaTransaccion ?? unaConexion.BeginTransaction();
                 try {
                     unaCadenaColumnas = "";
                     unaCadenaValores = "";
@@ -181,35 +198,36 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
                     foreach (INode<ObjetoVO> nodo in unArbolObjetos.Root.Child.DirectChildren.Nodes) {
                         Adicionar(nodo, unaConexion, unComando, unaCadenaColumnas, unaCadenaValores, unosValoresLlave, transaccion);
                     }
-                    transaccion.Commit();
+                    if (unaTransaccion == null) transaccion.Commit();
                 }
                 catch (System.Exception ex) {
-                    transaccion.Rollback();
+                    if (unaTransaccion == null) transaccion.Rollback();
                     throw ex;
                 }
                 finally {
-                    unaConexion.Close();
+                    if (unaTransaccion == null) unaConexion.Close();
                 }
             }
             finally {
-                if (unaConexion is IDisposable) ((IDisposable)unaConexion).Dispose();
+                if (unaTransaccion == null && unaConexion is IDisposable) ((IDisposable)unaConexion).Dispose();
             }
         }
 
         /// <summary>
         /// Deletes the external rows for the keys in one transaction, children before the root, so
-        /// rows that refer to the root are removed first.
+        /// rows that refer to the root are removed first; with unaTransaccion, the transaction of
+        /// an update, they are deleted in it and the update ends it.
         /// </summary>
-        private static void Borrar(SincronizacionVO unaSincronizacion, ObjetoVO unObjeto, Dictionary<string, object> unasPropiedades, ITree<ObjetoVO> unArbolObjetos) {
-            OdbcConnection unaConexion = new OdbcConnection(unaSincronizacion.FuenteDatos.CadenaConexion);
+        private static void Borrar(SincronizacionVO unaSincronizacion, ObjetoVO unObjeto, Dictionary<string, object> unasPropiedades, ITree<ObjetoVO> unArbolObjetos, OdbcTransaction unaTransaccion = null) {
+            OdbcConnection unaConexion = unaTransaccion != null ? unaTransaccion.Connection : new OdbcConnection(unaSincronizacion.FuenteDatos.CadenaConexion);
             OdbcCommand unComando;
             string unaCadena;
             string unaCadenaWhere;
             List<object> unosValoresLlave;
             PropiedadVO unaPropiedad, unaPropiedadAux, unaPropiedadAux2;
             try {
-                unaConexion.Open();
-                OdbcTransaction transaccion = unaConexion.BeginTransaction();
+                if (unaTransaccion == null) unaConexion.Open();
+                OdbcTransaction transaccion = unaTransaccion ?? unaConexion.BeginTransaction();
                 try {
                     unaCadenaWhere = "";
                     unaCadena = "";
@@ -245,18 +263,18 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
                         Borrar(nodo, unaConexion, unComando, unaCadenaWhere, unosValoresLlave, transaccion);
                     }
                     unComando.ExecuteNonQuery();
-                    transaccion.Commit();
+                    if (unaTransaccion == null) transaccion.Commit();
                 }
                 catch (System.Exception ex) {
-                    transaccion.Rollback();
+                    if (unaTransaccion == null) transaccion.Rollback();
                     throw ex;
                 }
                 finally {
-                    unaConexion.Close();
+                    if (unaTransaccion == null) unaConexion.Close();
                 }
             }
             finally {
-                if (unaConexion is IDisposable) ((IDisposable)unaConexion).Dispose();
+                if (unaTransaccion == null && unaConexion is IDisposable) ((IDisposable)unaConexion).Dispose();
             }
         }
 
@@ -644,7 +662,10 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
                         unaTablaUsuario.UserFields.Fields.Item(item.Nombre).Value = item.Valor;
                     }
                 }
-                unaTablaUsuario.Update();
+                // What SAP refuses fails the change, as it does through the wrappers.
+                if (unaTablaUsuario.Update() != 0) {
+                    throw new Exception(ConexionVO.Compania.GetLastErrorCode() + System.Environment.NewLine + ConexionVO.Compania.GetLastErrorDescription());
+                }
             }
             else {
                 // The wrapper is filled through GetByKey, then SetPropiedades with the tree, then
@@ -685,7 +706,9 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
                         unaTablaUsuario.UserFields.Fields.Item(item.Nombre).Value = item.Valor;
                     }
                 }
-                unaTablaUsuario.Add();
+                if (unaTablaUsuario.Add() != 0) {
+                    throw new Exception(ConexionVO.Compania.GetLastErrorCode() + System.Environment.NewLine + ConexionVO.Compania.GetLastErrorDescription());
+                }
             }
             else {
                 Type clase = CargarClase(unObjeto.Nombre);
@@ -726,7 +749,9 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
             bool error = false;
             DataTable unaTablaAux = new DataTable();
             unaTablaAux = unDataSetSincronizacion.Tables[0];
-            string tipoObjeto = unaTablaAux.Rows[0].ItemArray.GetValue(2).ToString();
+            // The object type from the DataSet may carry padding, so it is trimmed before it
+            // forms the names of the line tables and of the object's own table.
+            string tipoObjeto = unaTablaAux.Rows[0].ItemArray.GetValue(2).ToString().Trim();
             SBObob oSBOB = (SBObob)ConexionVO.Compania.GetBusinessObject(BoObjectTypes.BoBridge);
             // The node's type is resolved by full name and its first interface is checked for
             // SetCurrentLine, which marks objects that hold lines.
@@ -784,7 +809,7 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
                                             break;
                                     }
                                 } catch (Exception ex2) {
-                                    new Exception(ex2.Message);
+                                    throw new Exception(ex2.Message);
                                 }
                             }
                         }
@@ -796,8 +821,6 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
                     throw new Exception("No ha sido definido una tabla en el esquema de sincronización tipo línea para el objeto " + unosObjetos.Data.Nombre);
                 }
             } else {
-                // The object type from the DataSet may carry padding, so it is trimmed before
-                // forming the table name here, unlike the line branch above.
                 tipoObjeto = tipoObjeto.Trim();
                 unaTabla = unDataSetSincronizacion.Tables[unosObjetos.Data.ObjetoCorrespondiente.Nombre + "-" + tipoObjeto];
                 if (unaTabla == null) {
@@ -863,7 +886,9 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
                 foreach (Object unaLlave in unasPropiedades.Values) {
                     unaTablaUsuario.GetByKey(unaLlave.ToString());
                 }
-                unaTablaUsuario.Remove();
+                if (unaTablaUsuario.Remove() != 0) {
+                    throw new Exception(ConexionVO.Compania.GetLastErrorCode() + System.Environment.NewLine + ConexionVO.Compania.GetLastErrorDescription());
+                }
             }
             else {
                 Type clase = CargarClase(unObjeto.Nombre);
