@@ -821,7 +821,6 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
                     throw new Exception("No ha sido definido una tabla en el esquema de sincronización tipo línea para el objeto " + unosObjetos.Data.Nombre);
                 }
             } else {
-                tipoObjeto = tipoObjeto.Trim();
                 unaTabla = unDataSetSincronizacion.Tables[unosObjetos.Data.ObjetoCorrespondiente.Nombre + "-" + tipoObjeto];
                 if (unaTabla == null) {
                     throw new Exception("El DataTable " + unosObjetos.Data.ObjetoCorrespondiente.Nombre + "-" + tipoObjeto + "no se encuentra en el DataSet enviado");
