@@ -10,7 +10,6 @@ using System.Reflection;
 using System.Collections;
 using Common;
 using System.Collections.Generic;
-using SAPB1;
 using System.Data;
 using ControladorIntegracion = com.brimerel.lanbeVex.SAP.Componentes.Integracion.Modelo.Controlador.Controlador;
 using System.Configuration;
@@ -30,7 +29,7 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
         #region Metodos
 
         internal static List<TipoPropiedadVO> ObtenerCamposUsuario(string unaClase, string unObjeto) {
-            List<TipoPropiedadVO> lista = new List<TipoPropiedadVO>();
+            List<TipoPropiedadVO> lista;
             Type clase = CargarClase(unaClase);
             try {
                 object obj = Activator.CreateInstance(clase);
@@ -46,7 +45,7 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
         internal static bool Sincronizar(SincronizacionVO unaSincronizacion, Dictionary<string, object> unasPropiedades) {
             LogVO unLog;
             ObjetoVO unObjeto = new ObjetoVO();
-            ITree<ObjetoVO> unArbolObjetos = NodeTree<ObjetoVO>.NewTree();
+            ITree<ObjetoVO> unArbolObjetos;
             try {
                 unArbolObjetos = ObtenerArbolObjetos(unaSincronizacion);
                 unObjeto = unArbolObjetos.Root.Child.Data;
@@ -166,7 +165,6 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
                     if (!unObjeto.Nombre.Equals("oContacts")) {
                         foreach (KeyValuePair<string, object> item in unasPropiedades) {
                             unaPropiedad = new PropiedadVO();
-                            unaPropiedadAux = new PropiedadVO();
                             unaPropiedad.Nombre = item.Key;
                             unaPropiedadAux = ControladorIntegracion.ObtenerValorAsociado(unaPropiedad);
                             // A key whose associated value has a different, non-empty name is
@@ -209,7 +207,7 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
                 }
             }
             finally {
-                if (unaTransaccion == null && unaConexion is IDisposable) ((IDisposable)unaConexion).Dispose();
+                if (unaTransaccion == null && unaConexion is IDisposable) unaConexion.Dispose();
             }
         }
 
@@ -235,7 +233,6 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
                     unaCadena += "DELETE FROM " + unObjeto.ObjetoCorrespondiente.Nombre + " WHERE ";
                     foreach (KeyValuePair<string, object> item in unasPropiedades) {
                         unaPropiedad = new PropiedadVO();
-                        unaPropiedadAux = new PropiedadVO();
                         unaPropiedad.Nombre = item.Key;
                         unaPropiedadAux = ControladorIntegracion.ObtenerValorAsociado(unaPropiedad);
                         if (unaPropiedadAux.Nombre.Length > 0 && !unaPropiedadAux.Nombre.Equals(unaPropiedad.Nombre)) {
@@ -274,7 +271,7 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
                 }
             }
             finally {
-                if (unaTransaccion == null && unaConexion is IDisposable) ((IDisposable)unaConexion).Dispose();
+                if (unaTransaccion == null && unaConexion is IDisposable) unaConexion.Dispose();
             }
         }
 
@@ -544,7 +541,6 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
                 // is returned without connecting or logging.
                 if (unObjeto.Nombre.Length > 0) {
                     unaSincronizacion = ControladorIntegracion.CargarObjetosSincronizacionIniciada(unObjeto, unaLLaveLocal, "HACIASAP");
-                    unArbolObjetos = NodeTree<ObjetoVO>.NewTree();
                     unArbolObjetos = ObtenerArbolObjetos(unaSincronizacion);
                     unObjeto = unArbolObjetos.Root.Child.Data;
                     for (int indice = 0; indice < unaTabla.Rows.Count; indice++) {
@@ -614,7 +610,7 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
                     unLog.Comentario = ex.InnerException.ToString();
                 }
                 else {
-                    unLog.Comentario = ex.Message.ToString();
+                    unLog.Comentario = ex.Message;
                 }
                 unLog.Fechainicial = System.DateTime.Now.ToString();
                 unLog.Fechafinal = unLog.Fechainicial;
@@ -675,9 +671,7 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
                     object obj = Activator.CreateInstance(clase);
                     object[] parametrosSegundoMetodo = { unArbolObjetos.Root.Child };
                     object[] parametrosPrimerMetodo = new object[unasPropiedades.Count];
-                    object[] parametros = { unArbolObjetos.Root.Child };
                     int indice = 0;
-                    oItems unOItem = new oItems();
                     foreach (object item in unasPropiedades.Values) {
                         parametrosPrimerMetodo[indice++] = item;
                     }
@@ -747,8 +741,7 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
         private static ITree<ObjetoVO> ObtenerValoresPropiedades(INode<ObjetoVO> unosObjetos, DataSet unDataSetSincronizacion, ITree<ObjetoVO> unArbol) {
             DataTable unaTabla;
             bool error = false;
-            DataTable unaTablaAux = new DataTable();
-            unaTablaAux = unDataSetSincronizacion.Tables[0];
+            DataTable unaTablaAux = unDataSetSincronizacion.Tables[0];
             // The object type from the DataSet may carry padding, so it is trimmed before it
             // forms the names of the line tables and of the object's own table.
             string tipoObjeto = unaTablaAux.Rows[0].ItemArray.GetValue(2).ToString().Trim();
@@ -759,16 +752,15 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
             MethodInfo unMetodo = unaClase.GetMethod("SetCurrentLine");
             if (unMetodo != null && !unosObjetos.Data.Nivel.Equals("0")) {
                 unaTabla = unDataSetSincronizacion.Tables[unosObjetos.Data.ObjetoCorrespondiente.Nombre + "-" + tipoObjeto + "-1"];
-                string numeroFilas = "";
+                string numeroFilas;
                 if (unaTabla != null) {
                     numeroFilas = unaTabla.Rows[0].ItemArray.GetValue(3).ToString();
                     int numero = System.Convert.ToInt32(numeroFilas);
                     for (int i = 1; i <= numero; i++) {
                         error = false;
-                        ObjetoVO child = new ObjetoVO();
                         // Each line gets a copy of the node with its own line number, starting at
                         // 0; the original node becomes a template so it writes no row itself.
-                        child = unosObjetos.Data.Copiar();
+                        ObjetoVO child = unosObjetos.Data.Copiar();
                         child.EsPlantilla = false;
                         unosObjetos.Data.EsPlantilla = true;
                         child.NumeroLinea = i - 1;
@@ -791,7 +783,7 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
                                 item.Valor = oSBOB.ConvertValidValueToEnumValue(item.Tipo.Nombre, unaTabla.Select("NombreColumna = '" + item.PropiedadAsociada.Nombre + "'")[0].ItemArray.GetValue(1).ToString());
                             } catch (Exception ex) {
                                 if (error) {
-                                    throw new Exception(ex.Message.ToString());
+                                    throw new Exception(ex.Message);
                                 }
                                 item.Valor = unaTabla.Select("NombreColumna = '" + item.PropiedadAsociada.Nombre + "'")[0].ItemArray.GetValue(1);
                                 try {
@@ -847,7 +839,7 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
                             }
                         } catch (Exception ex) {
                             if (error) {
-                                throw new Exception(ex.Message.ToString());
+                                throw new Exception(ex.Message);
                             }
                             item.Valor = unaTabla.Select("NombreColumna = '" + item.PropiedadAsociada.Nombre + "'")[0].ItemArray.GetValue(1);
                             try {
@@ -928,7 +920,6 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
                 INode<ObjetoVO> unNodo2 = unNodoPadre.AddChild(item);
                 // Every child at level 1 looks for its own children at level 2.
                 AdicionarNodosArbol(unNodo2, unaSincronizacion.Objetos, indice, item.Nombre);
-                unNodo2 = null;
             }
             return unArbolObjetos;
         }
@@ -939,7 +930,6 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
             foreach (ObjetoVO item in unaLista) {
                 INode<ObjetoVO> unNodo2 = unNodo.AddChild(item);
                 AdicionarNodosArbol(unNodo2, unosObjetos, unNivel, item.Nombre);
-                unNodo2 = null;
             }
         }
 
