@@ -145,7 +145,7 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
             string unaCadenaValores;
             List<object> unosParametros;
             List<object> unosValoresLlave;
-            PropiedadVO unaPropiedad, unaPropiedadAux, unaPropiedadAux2; 
+            PropiedadVO unaPropiedad, unValorAsociado, unaPropiedadAsociada; 
             try {
                 if (unaTransaccion == null) unaConexion.Open();
                 OdbcTransaction transaccion = unaTransaccion ?? unaConexion.BeginTransaction();
@@ -166,18 +166,18 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
                         foreach (KeyValuePair<string, object> item in unasPropiedades) {
                             unaPropiedad = new PropiedadVO();
                             unaPropiedad.Nombre = item.Key;
-                            unaPropiedadAux = ControladorIntegracion.ObtenerValorAsociado(unaPropiedad);
+                            unValorAsociado = ControladorIntegracion.ObtenerValorAsociado(unaPropiedad);
                             // A key whose associated value has a different, non-empty name is
                             // looked up by that associated name; otherwise the key name itself is
                             // used to find the mapped column.
-                            if (unaPropiedadAux.Nombre.Length > 0 && !unaPropiedadAux.Nombre.Equals(unaPropiedad.Nombre)) {
-                                unaPropiedadAux2 = ObtenerPropiedadAsociada(unObjeto, unaPropiedadAux.Nombre);
+                            if (unValorAsociado.Nombre.Length > 0 && !unValorAsociado.Nombre.Equals(unaPropiedad.Nombre)) {
+                                unaPropiedadAsociada = ObtenerPropiedadAsociada(unObjeto, unValorAsociado.Nombre);
                             }
                             else {
-                                unaPropiedadAux2 = ObtenerPropiedadAsociada(unObjeto, item.Key);
+                                unaPropiedadAsociada = ObtenerPropiedadAsociada(unObjeto, item.Key);
                             }
-                            if (unaPropiedadAux2 != null) {
-                                unaCadenaColumnas += unaPropiedadAux2.Nombre + ", ";
+                            if (unaPropiedadAsociada != null) {
+                                unaCadenaColumnas += unaPropiedadAsociada.Nombre + ", ";
                                 unaCadenaValores += "?, ";
                                 unosValoresLlave.Add(item.Value);
                             }
@@ -222,7 +222,7 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
             string unaCadena;
             string unaCadenaWhere;
             List<object> unosValoresLlave;
-            PropiedadVO unaPropiedad, unaPropiedadAux, unaPropiedadAux2;
+            PropiedadVO unaPropiedad, unValorAsociado, unaPropiedadAsociada;
             try {
                 if (unaTransaccion == null) unaConexion.Open();
                 OdbcTransaction transaccion = unaTransaccion ?? unaConexion.BeginTransaction();
@@ -234,15 +234,15 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
                     foreach (KeyValuePair<string, object> item in unasPropiedades) {
                         unaPropiedad = new PropiedadVO();
                         unaPropiedad.Nombre = item.Key;
-                        unaPropiedadAux = ControladorIntegracion.ObtenerValorAsociado(unaPropiedad);
-                        if (unaPropiedadAux.Nombre.Length > 0 && !unaPropiedadAux.Nombre.Equals(unaPropiedad.Nombre)) {
-                            unaPropiedadAux2 = ObtenerPropiedadAsociada(unObjeto, unaPropiedadAux.Nombre);
+                        unValorAsociado = ControladorIntegracion.ObtenerValorAsociado(unaPropiedad);
+                        if (unValorAsociado.Nombre.Length > 0 && !unValorAsociado.Nombre.Equals(unaPropiedad.Nombre)) {
+                            unaPropiedadAsociada = ObtenerPropiedadAsociada(unObjeto, unValorAsociado.Nombre);
                         }
                         else {
-                            unaPropiedadAux2 = ObtenerPropiedadAsociada(unObjeto, item.Key);
+                            unaPropiedadAsociada = ObtenerPropiedadAsociada(unObjeto, item.Key);
                         }
-                        if (unaPropiedadAux2 != null) {
-                            unaCadenaWhere += unaPropiedadAux2.Nombre + "=? AND ";
+                        if (unaPropiedadAsociada != null) {
+                            unaCadenaWhere += unaPropiedadAsociada.Nombre + "=? AND ";
                             unosValoresLlave.Add(item.Value);
                         }
                         else {
@@ -427,8 +427,8 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
                     // list order.
                     for (int i = lista.Count - 1; i >= 0; i--) {
                         ObjetoVO item = lista[i];
-                        INode<ObjetoVO> unodo = ObtenerNodoPadre(unArbolObjetos, item.Padre, item.Nombre);
-                        unodo.AddChild(item);
+                        INode<ObjetoVO> unNodoPadre = ObtenerNodoPadre(unArbolObjetos, item.Padre, item.Nombre);
+                        unNodoPadre.AddChild(item);
                     }
                 }
                 catch (Exception ex) {
@@ -529,58 +529,58 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
             ObjetoVO unObjeto = new ObjetoVO();
             SincronizacionVO unaSincronizacion = new SincronizacionVO();
             DataTable unaTabla;
-            string unaLLaveLocal;
+            string unaLlaveLocal;
             ITree<ObjetoVO> unArbolObjetos;
-            Dictionary<string, object> unasLLaves = new Dictionary<string, object>();
+            Dictionary<string, object> unasLlaves = new Dictionary<string, object>();
             Hashtable unaRespuesta = new Hashtable();
             try {
                 unaTabla = unDataSetSincronizacion.Tables[0];
-                unaLLaveLocal = unaTabla.Rows[0].ItemArray.GetValue(0).ToString();
-                unObjeto.Nombre = ControladorIntegracion.ObtenerObjetoCorrespondiente(unaTabla.TableName, unaLLaveLocal);
+                unaLlaveLocal = unaTabla.Rows[0].ItemArray.GetValue(0).ToString();
+                unObjeto.Nombre = ControladorIntegracion.ObtenerObjetoCorrespondiente(unaTabla.TableName, unaLlaveLocal);
                 // An empty name means no ERP object corresponds to this table and key, and "false"
                 // is returned without connecting or logging.
                 if (unObjeto.Nombre.Length > 0) {
-                    unaSincronizacion = ControladorIntegracion.CargarObjetosSincronizacionIniciada(unObjeto, unaLLaveLocal, "HACIASAP");
+                    unaSincronizacion = ControladorIntegracion.CargarObjetosSincronizacionIniciada(unObjeto, unaLlaveLocal, "HACIASAP");
                     unArbolObjetos = ObtenerArbolObjetos(unaSincronizacion);
                     unObjeto = unArbolObjetos.Root.Child.Data;
                     for (int indice = 0; indice < unaTabla.Rows.Count; indice++) {
                         DataRow unaFila = unaTabla.Rows[indice];
                         // Adding a key name that appears twice in the table throws, so each key
                         // name must be unique.
-                        unasLLaves.Add(unaFila.ItemArray.GetValue(2).ToString(), unaFila.ItemArray.GetValue(3).ToString());
+                        unasLlaves.Add(unaFila.ItemArray.GetValue(2).ToString(), unaFila.ItemArray.GetValue(3).ToString());
                     }
                     ControladorIntegracion.ConectarCompania();
                     if (unObjeto.Borrar) {
-                        Borrar(unObjeto, unasLLaves);
+                        Borrar(unObjeto, unasLlaves);
                     }
                     else {
                         ObtenerValoresPropiedades(unArbolObjetos, unDataSetSincronizacion);
                         if (unObjeto.Actualizar) {
-                            Actualizar(unArbolObjetos, unasLLaves);
+                            Actualizar(unArbolObjetos, unasLlaves);
                         }
                         else if (unObjeto.Adicionar) {
                             Adicionar(unArbolObjetos);
                         }
                     }
-                    string unaLLavePrincipalNegocio = "";
-                    DataRow unaFila2 = unaTabla.Rows[0];
+                    string unaLlavePrincipalNegocio = "";
+                    DataRow unaFilaPrincipal = unaTabla.Rows[0];
                     // After an add, the ERP generates the new key, which replaces the first key
                     // value so the marker and log use the real ERP key.
                     if (unObjeto.Adicionar) {
-                        (ConexionVO.Compania).GetNewObjectCode(out unaLLavePrincipalNegocio);
-                        unasLLaves[unaFila2.ItemArray.GetValue(2).ToString()] = unaLLavePrincipalNegocio;
+                        (ConexionVO.Compania).GetNewObjectCode(out unaLlavePrincipalNegocio);
+                        unasLlaves[unaFilaPrincipal.ItemArray.GetValue(2).ToString()] = unaLlavePrincipalNegocio;
                     }
                     else {
-                        unaLLavePrincipalNegocio = unasLLaves[unaFila2.ItemArray.GetValue(2).ToString()].ToString();
+                        unaLlavePrincipalNegocio = unasLlaves[unaFilaPrincipal.ItemArray.GetValue(2).ToString()].ToString();
                     }
                     // The marker is written only after the ERP write succeeds, so the ERP's own
                     // change notification for this record is skipped as an echo.
-                    ArchivoValidacion(unObjeto.Nombre, unasLLaves, "HACIASAP");                        
+                    ArchivoValidacion(unObjeto.Nombre, unasLlaves, "HACIASAP");                        
                     ControladorIntegracion.DesconectarCompania();
                     LogVO unLog = new LogVO();
                     unLog.Fechainicial = System.DateTime.Now.ToString();
                     unLog.Fechafinal = unLog.Fechainicial;
-                    unLog.Llaves = unasLLaves;
+                    unLog.Llaves = unasLlaves;
                     unLog.Objeto = unObjeto.Codigo;
                     unLog.Comentario = "Operacion Exitosa";
                     if (unObjeto.Borrar) {
@@ -597,7 +597,7 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
                     unLog.Sincronizacion = unaSincronizacion.Codigo;
                     ControladorIntegracion.AlmacenarLog(unLog);                 
                     unaRespuesta.Add("Resultado", "true");
-                    unaRespuesta.Add("LLaveObjeto", unaLLavePrincipalNegocio);
+                    unaRespuesta.Add("LLaveObjeto", unaLlavePrincipalNegocio);
                     return unaRespuesta;
                 }
                 unaRespuesta.Add("Resultado", "false");
@@ -614,7 +614,7 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
                 }
                 unLog.Fechainicial = System.DateTime.Now.ToString();
                 unLog.Fechafinal = unLog.Fechainicial;
-                unLog.Llaves = unasLLaves;
+                unLog.Llaves = unasLlaves;
                 unLog.Objeto = unObjeto.Codigo;
                 if (unObjeto.Borrar) {
                     unLog.Operacion = "Delete";
@@ -735,23 +735,23 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
 
         /// <summary>
         /// Fills property values for one node from the DataSet and recurses. Line-type nodes read
-        /// tables named "&lt;table&gt;-&lt;type&gt;-&lt;n&gt;" for n from 1 to the count in row 0,
-        /// column 3 of the first line table; other nodes read "&lt;table&gt;-&lt;type&gt;".
+        /// tables named "&lt;table&gt;-&lt;key&gt;-&lt;n&gt;" for n from 1 to the count in row 0,
+        /// column 3 of the first line table; other nodes read "&lt;table&gt;-&lt;key&gt;".
         /// </summary>
         private static ITree<ObjetoVO> ObtenerValoresPropiedades(INode<ObjetoVO> unosObjetos, DataSet unDataSetSincronizacion, ITree<ObjetoVO> unArbol) {
             DataTable unaTabla;
             bool error = false;
-            DataTable unaTablaAux = unDataSetSincronizacion.Tables[0];
-            // The object type from the DataSet may carry padding, so it is trimmed before it
+            DataTable unaTablaLlaves = unDataSetSincronizacion.Tables[0];
+            // The key name from the DataSet may carry padding, so it is trimmed before it
             // forms the names of the line tables and of the object's own table.
-            string tipoObjeto = unaTablaAux.Rows[0].ItemArray.GetValue(2).ToString().Trim();
+            string nombreLlave = unaTablaLlaves.Rows[0].ItemArray.GetValue(2).ToString().Trim();
             SBObob oSBOB = (SBObob)ConexionVO.Compania.GetBusinessObject(BoObjectTypes.BoBridge);
             // The node's type is resolved by full name and its first interface is checked for
             // SetCurrentLine, which marks objects that hold lines.
             Type unaClase = Type.GetType(unosObjetos.Data.NombreCompleto).GetInterfaces()[0];
             MethodInfo unMetodo = unaClase.GetMethod("SetCurrentLine");
             if (unMetodo != null && !unosObjetos.Data.Nivel.Equals("0")) {
-                unaTabla = unDataSetSincronizacion.Tables[unosObjetos.Data.ObjetoCorrespondiente.Nombre + "-" + tipoObjeto + "-1"];
+                unaTabla = unDataSetSincronizacion.Tables[unosObjetos.Data.ObjetoCorrespondiente.Nombre + "-" + nombreLlave + "-1"];
                 string numeroFilas;
                 if (unaTabla != null) {
                     numeroFilas = unaTabla.Rows[0].ItemArray.GetValue(3).ToString();
@@ -764,7 +764,7 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
                         child.EsPlantilla = false;
                         unosObjetos.Data.EsPlantilla = true;
                         child.NumeroLinea = i - 1;
-                        unaTabla = unDataSetSincronizacion.Tables[unosObjetos.Data.ObjetoCorrespondiente.Nombre + "-" + tipoObjeto + "-" + i.ToString()];
+                        unaTabla = unDataSetSincronizacion.Tables[unosObjetos.Data.ObjetoCorrespondiente.Nombre + "-" + nombreLlave + "-" + i.ToString()];
                         foreach (PropiedadVO item in child.Propiedades.Values) {
                             try {
                                 if (item.Obligatorio.Equals("True")) {
@@ -813,9 +813,9 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
                     throw new Exception("No ha sido definido una tabla en el esquema de sincronización tipo línea para el objeto " + unosObjetos.Data.Nombre);
                 }
             } else {
-                unaTabla = unDataSetSincronizacion.Tables[unosObjetos.Data.ObjetoCorrespondiente.Nombre + "-" + tipoObjeto];
+                unaTabla = unDataSetSincronizacion.Tables[unosObjetos.Data.ObjetoCorrespondiente.Nombre + "-" + nombreLlave];
                 if (unaTabla == null) {
-                    throw new Exception("El DataTable " + unosObjetos.Data.ObjetoCorrespondiente.Nombre + "-" + tipoObjeto + "no se encuentra en el DataSet enviado");
+                    throw new Exception("El DataTable " + unosObjetos.Data.ObjetoCorrespondiente.Nombre + "-" + nombreLlave + "no se encuentra en el DataSet enviado");
                 } else {
                     foreach (PropiedadVO item in unosObjetos.Data.Propiedades.Values) {
                         try {
@@ -917,9 +917,9 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
             indice = 1;
             unaLista = ObtenerObjetosNivel(unaSincronizacion.Objetos, indice++, unObjeto.Nombre);
             foreach (ObjetoVO item in unaLista) {
-                INode<ObjetoVO> unNodo2 = unNodoPadre.AddChild(item);
+                INode<ObjetoVO> unNodoHijo = unNodoPadre.AddChild(item);
                 // Every child at level 1 looks for its own children at level 2.
-                AdicionarNodosArbol(unNodo2, unaSincronizacion.Objetos, indice, item.Nombre);
+                AdicionarNodosArbol(unNodoHijo, unaSincronizacion.Objetos, indice, item.Nombre);
             }
             return unArbolObjetos;
         }
@@ -928,8 +928,8 @@ namespace com.brimerel.lanbeVex.SAP.Componentes.ProveedorDatos.Modelo.DAOs {
             List<ObjetoVO> unaLista;
             unaLista = ObtenerObjetosNivel(unosObjetos, unNivel++, unNombre);
             foreach (ObjetoVO item in unaLista) {
-                INode<ObjetoVO> unNodo2 = unNodo.AddChild(item);
-                AdicionarNodosArbol(unNodo2, unosObjetos, unNivel, item.Nombre);
+                INode<ObjetoVO> unNodoHijo = unNodo.AddChild(item);
+                AdicionarNodosArbol(unNodoHijo, unosObjetos, unNivel, item.Nombre);
             }
         }
 
