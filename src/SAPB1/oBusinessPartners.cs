@@ -138,10 +138,7 @@ namespace SAPB1
         {
             try
             {
-                bool retorno;
-                retorno = Businesspartners.GetByKey(unCardCode);
-
-                return retorno;
+                return Businesspartners.GetByKey(unCardCode);
             }
             catch (Exception ex) { throw ex; }
         }
@@ -297,12 +294,11 @@ namespace SAPB1
 
                         }
                         unosObjetosNuevos.Add(objeto);
-                        objeto = null;
                         // Children are read inside the row loop, while this row is still the
                         // current line. This means the child nodes are walked once per row.
                         foreach (var oHijo in unosObjetos.DirectChildren.Nodes)
                         {
-                            GetPropiedades((INode<ObjetoVO>)oHijo, unosObjetosNuevos);
+                            GetPropiedades(oHijo, unosObjetosNuevos);
                         }
                     }
 
@@ -327,7 +323,7 @@ namespace SAPB1
                     }
                     foreach (var oHijo in unosObjetos.DirectChildren.Nodes)
                     {
-                        GetPropiedades((INode<ObjetoVO>)oHijo, unosObjetosNuevos);
+                        GetPropiedades(oHijo, unosObjetosNuevos);
                     }
                 }
 
@@ -402,11 +398,11 @@ namespace SAPB1
                 setMetodo = tipo.GetMethod("SetCurrentLine");
                 // Nodes marked as templates are not written, but their children are still visited
                 // below.
-                if (unosObjetos.Data.EsPlantilla.ToString().Equals(Boolean.FalseString))
+                if (!unosObjetos.Data.EsPlantilla)
                 {
                     foreach (var prop in unosObjetos.Data.Propiedades.Values)
                     {
-                        if (prop.TipoPropiedad.Nombre.ToString().Equals(TipoPropiedadVO.TiposObjetos.CampoUsuario.ToString()))
+                        if (prop.TipoPropiedad.Nombre.Equals(TipoPropiedadVO.TiposObjetos.CampoUsuario.ToString()))
                         {
                             // The user-field value is assigned as it is, with no conversion, so
                             // the type of prop.Valor must match what the field accepts.
@@ -441,7 +437,7 @@ namespace SAPB1
                 // its child lines are filled.
                 foreach (var oHijo in unosObjetos.DirectChildren.Nodes)
                 {
-                    SetPropiedades((INode<ObjetoVO>)oHijo);
+                    SetPropiedades(oHijo);
                 }
                 return true;
 
@@ -465,7 +461,7 @@ namespace SAPB1
                     Field campoSAP = campo.Item(cantCampos);
                     uncampo.Nombre = campoSAP.Name;
                     // The type name is the field type's enum name as text.
-                    uncampo.Tipo.Nombre = campoSAP.Type.ToString().ToString();
+                    uncampo.Tipo.Nombre = campoSAP.Type.ToString();
                     uncampo.TipoPropiedad = TipoPropiedadVO.TiposObjetos.CampoUsuario.ToString();
                     listaCampos.Add(uncampo);
 

@@ -178,19 +178,19 @@ namespace SAPB1
             {
                 if (unObjeto == "Items")
                 {
-                    return (SAPbobsCOM.Fields)this.Items.UserFields.Fields;
+                    return this.Items.UserFields.Fields;
                 }
                 if (unObjeto == "Items.PriceList")
                 {
-                    return (SAPbobsCOM.Fields)this.Items.PriceList.UserFields.Fields;
+                    return this.Items.PriceList.UserFields.Fields;
                 }
                 if (unObjeto == "Items.WhsInfo")
                 {
-                    return (SAPbobsCOM.Fields)this.Items.WhsInfo.UserFields.Fields;
+                    return this.Items.WhsInfo.UserFields.Fields;
                 }
                 if (unObjeto == "Items.WhsInfo.ItemCycleCount")
                 {
-                    return (SAPbobsCOM.Fields)this.Items.WhsInfo.ItemCycleCount.UserFields.Fields;
+                    return this.Items.WhsInfo.ItemCycleCount.UserFields.Fields;
                 }
                 return null;
             }
@@ -208,7 +208,6 @@ namespace SAPB1
             try
             {
                 ObjetoVO copiaObjeto;
-                INode<ObjetoVO> hijo;
                 PropertyInfo infoPropiedad;
                 Type tipoObjeto;
                 MethodInfo infoSetLine = null;
@@ -258,12 +257,10 @@ namespace SAPB1
                         // One copy is added per line, so unosObjetosNuevos ends with Count entries
                         // for this node.
                         unosObjetosNuevos.Add(copiaObjeto);
-                        copiaObjeto = null;
                         // Children are walked once per parent line, so child lines are read while
                         // the parent line is still current.
-                        foreach (INode<ObjetoVO> hijoUnoObjetos in unosObjetos.DirectChildren.Nodes)
+                        foreach (INode<ObjetoVO> hijo in unosObjetos.DirectChildren.Nodes)
                         {
-                            hijo = hijoUnoObjetos;
                             GetPropiedades(hijo, unosObjetosNuevos);
                         }
                     }
@@ -284,9 +281,8 @@ namespace SAPB1
                             unaPropiedad.Valor = infoPropiedad.GetValue(this.ObtenerObjeto(unosObjetos.Data.TipoObjeto.TipoObjeto), null);
                         }
                     }
-                    foreach (INode<ObjetoVO> hijoUnoObjetos in unosObjetos.DirectChildren.Nodes)
+                    foreach (INode<ObjetoVO> hijo in unosObjetos.DirectChildren.Nodes)
                     {
-                        hijo = hijoUnoObjetos;
                         GetPropiedades(hijo, unosObjetosNuevos);
                     }
                 }
@@ -366,11 +362,11 @@ namespace SAPB1
 
                 // Template nodes written by GetPropiedades are skipped, though their children are
                 // still visited below.
-                if (unosObjetos.Data.EsPlantilla.ToString().Equals("False"))
+                if (!unosObjetos.Data.EsPlantilla)
                 {
                     // On update the target line is selected first so that the writes land on an
                     // existing line and not on the current one.
-                    if (unosObjetos.Data.Actualizar.ToString().Equals("True"))
+                    if (unosObjetos.Data.Actualizar)
                     {
                         if (infoSetLine != null)
                         {
@@ -381,7 +377,7 @@ namespace SAPB1
                     foreach (PropiedadVO unaPropiedad in unosObjetos.Data.Propiedades.Values)
                     {
                         //Asignar los valores a las propiedades de los objetos
-                        if (unaPropiedad.TipoPropiedad.Nombre.ToString().Equals(TipoPropiedadVO.TiposObjetos.CampoUsuario.ToString()))
+                        if (unaPropiedad.TipoPropiedad.Nombre.Equals(TipoPropiedadVO.TiposObjetos.CampoUsuario.ToString()))
                         {
                             this.ObtenerObjetoCampoUsuario(unosObjetos.Data.TipoObjeto.TipoObjeto).Item(unaPropiedad.Nombre).Value = unaPropiedad.Valor;
                         }
@@ -404,15 +400,15 @@ namespace SAPB1
                     // committed and a fresh empty line becomes current for the next sibling.
                     if (infoSetLine != null)
                     {
-                        if (unosObjetos.Data.Adicionar.ToString().Equals("True"))
+                        if (unosObjetos.Data.Adicionar)
                         {
                             this.AdicionarLineas(unosObjetos.Data.TipoObjeto.TipoObjeto);
                         }
                     }
                 }
-                foreach (INode<ObjetoVO> hijoUnoObjetos in unosObjetos.DirectChildren.Nodes)
+                foreach (INode<ObjetoVO> hijo in unosObjetos.DirectChildren.Nodes)
                 {
-                    this.SetPropiedades(hijoUnoObjetos);
+                    this.SetPropiedades(hijo);
                 }
                 return true;
             }
