@@ -266,7 +266,7 @@ namespace SAPB1
                     cantidadFilas--;
                     // Rows are visited from the last to the first. For example, a Count of 3 reads
                     // rows 2, 1 and 0, so the new objects reach the list in that order.
-                    for (int cantidadFilasTmp = cantidadFilas; cantidadFilasTmp >= 0; cantidadFilasTmp--)
+                    for (int indiceFila = cantidadFilas; indiceFila >= 0; indiceFila--)
                     {
                         // Each row gets its own copy of the node's object, and the node itself is
                         // only kept as the template that the copies come from.
@@ -276,7 +276,7 @@ namespace SAPB1
                         unosObjetos.Data.EsPlantilla = true;
                         // The current line must be set before any value is read, because every
                         // property and user field below reads from whichever line is current.
-                        setFila.Invoke(ObtenerObjeto(unosObjetos.Data.TipoObjeto.TipoObjeto), new object[] { cantidadFilasTmp });
+                        setFila.Invoke(ObtenerObjeto(unosObjetos.Data.TipoObjeto.TipoObjeto), new object[] { indiceFila });
                         foreach (var oProp in objeto.Propiedades.Values)
                         {
                             if (oProp.TipoPropiedad.Nombre.Equals(TipoPropiedadVO.TiposObjetos.CampoUsuario.ToString()))
@@ -389,13 +389,12 @@ namespace SAPB1
         {
             try
             {
-                // This holds the setter of the property, despite its name.
-                MethodInfo getMetodo = null;
-                MethodInfo setMetodo;
+                MethodInfo setPropiedad = null;
+                MethodInfo setFila;
 
 
                 Type tipo = Type.GetType(unosObjetos.Data.NombreCompleto).GetInterfaces()[0];
-                setMetodo = tipo.GetMethod("SetCurrentLine");
+                setFila = tipo.GetMethod("SetCurrentLine");
                 // Nodes marked as templates are not written, but their children are still visited
                 // below.
                 if (!unosObjetos.Data.EsPlantilla)
@@ -415,8 +414,8 @@ namespace SAPB1
                             propiedad = Type.GetType(unosObjetos.Data.NombreCompleto).GetInterfaces()[0].GetProperty(prop.Nombre);
                             // Read-only properties are skipped without an error. Only properties
                             // with a public setter on the interface are written.
-                            getMetodo = propiedad.GetSetMethod();
-                            if (getMetodo != null)
+                            setPropiedad = propiedad.GetSetMethod();
+                            if (setPropiedad != null)
                             {
                                 propiedad.SetValue(ObtenerObjeto(unosObjetos.Data.TipoObjeto.TipoObjeto), prop.Valor, null);
                             }
@@ -427,7 +426,7 @@ namespace SAPB1
                     // On a line collection, the values above fill the current line, and then Add
                     // opens the next line. The order matters: calling Add first would write the
                     // values onto a new line and leave the earlier one unchanged.
-                    if (setMetodo != null)
+                    if (setFila != null)
                     {
                         AdicionarLineas(unosObjetos.Data.TipoObjeto.TipoObjeto);
                     }
@@ -452,18 +451,18 @@ namespace SAPB1
         public List<TipoPropiedadVO> ObtenerCamposUsuario(string unObjeto)
         {
             List<TipoPropiedadVO> listaCampos = new List<TipoPropiedadVO>();
-            Fields campo = ObtenerObjetoCampoUsuario(unObjeto);
-            if (campo != null)
+            Fields campos = ObtenerObjetoCampoUsuario(unObjeto);
+            if (campos != null)
             {
-                for (int cantCampos = 0; cantCampos < campo.Count; cantCampos++)
+                for (int indiceCampo = 0; indiceCampo < campos.Count; indiceCampo++)
                 {
-                    TipoPropiedadVO uncampo = new TipoPropiedadVO();
-                    Field campoSAP = campo.Item(cantCampos);
-                    uncampo.Nombre = campoSAP.Name;
+                    TipoPropiedadVO unCampo = new TipoPropiedadVO();
+                    Field campoSAP = campos.Item(indiceCampo);
+                    unCampo.Nombre = campoSAP.Name;
                     // The type name is the field type's enum name as text.
-                    uncampo.Tipo.Nombre = campoSAP.Type.ToString();
-                    uncampo.TipoPropiedad = TipoPropiedadVO.TiposObjetos.CampoUsuario.ToString();
-                    listaCampos.Add(uncampo);
+                    unCampo.Tipo.Nombre = campoSAP.Type.ToString();
+                    unCampo.TipoPropiedad = TipoPropiedadVO.TiposObjetos.CampoUsuario.ToString();
+                    listaCampos.Add(unCampo);
 
                 }
             }
