@@ -17,8 +17,6 @@ namespace Pruebas
 
     public class PruebasProveedor
     {
-        private static readonly string C = Apoyo.Corrida;
-
         private static List<string> Almacenes(Items unArticulo)
         {
             List<string> unosAlmacenes = new List<string>();
@@ -46,7 +44,7 @@ namespace Pruebas
         [Fact]
         public void HaciaSapAdicionaActualizaYRemueveUnArticuloConLineas()
         {
-            string unCodigo = "HA-" + C;
+            string unCodigo = "HA-" + Apoyo.Corrida;
             Hashtable unaRespuesta = Controlador.Sincronizar(Apoyo.Articulo("ART-ADD", unCodigo, "Tuerca", "01", "02"));
             Assert.Equal("true", unaRespuesta["Resultado"]);
             Assert.Equal(unCodigo, unaRespuesta["LLaveObjeto"]);
@@ -81,7 +79,7 @@ namespace Pruebas
         [Fact]
         public void HaciaSapUnSocioConDosColeccionesDeLineasYSuTipoPorEnumeracion()
         {
-            string unCodigo = "HS-" + C;
+            string unCodigo = "HS-" + Apoyo.Corrida;
             Hashtable unaRespuesta = Controlador.Sincronizar(Apoyo.Cambio("SOCIOS", "SOC-ADD", "CardCode", unCodigo)
                 .Valores("SOCIOS-CardCode", null, "CODIGO", unCodigo, "NOMBRE", "Ferretería", "TIPO", "S")
                 .Valores("CONTACTOS-CardCode-1", "2", "NOMBRE", "Ana")
@@ -107,7 +105,7 @@ namespace Pruebas
         [Fact]
         public void HaciaSapUnaTablaDeUsuario()
         {
-            string unCodigo = "HM-" + C;
+            string unCodigo = "HM-" + Apoyo.Corrida;
             Hashtable unaRespuesta = Controlador.Sincronizar(Apoyo.Cambio("MARCAS", "MAR-ADD", "Code", unCodigo)
                 .Valores("MARCAS-Code", null, "CODIGO", unCodigo, "NOMBRE", "Acme", "PAIS", "CO"));
             Assert.Equal("true", unaRespuesta["Resultado"]);
@@ -136,7 +134,7 @@ namespace Pruebas
         [Fact]
         public void HaciaSapUnValorObligatorioVacioTomaSuDefectoYFallaSinEl()
         {
-            string unCodigo = "HO-" + C;
+            string unCodigo = "HO-" + Apoyo.Corrida;
             Assert.Equal("true", Controlador.Sincronizar(Apoyo.Cambio("ARTICULOS", "ART-ADD", "ItemCode", unCodigo)
                 .Valores("ARTICULOS-ItemCode", null, "CODIGO", unCodigo, "NOMBRE", "", "FUENTE", "Pruebas")
                 .Valores("PRECIOS-ItemCode-1", "1", "LISTA", "", "PRECIO", "7.25")
@@ -182,7 +180,7 @@ namespace Pruebas
         [Fact]
         public void DesdeSapAdicionaActualizaYBorraUnArticuloConSusLineas()
         {
-            string unCodigo = "DA-" + C;
+            string unCodigo = "DA-" + Apoyo.Corrida;
             ArticuloEnSap(unCodigo);
             Assert.True(Apoyo.DesdeSap("oItems", "ART-SAP-ADD", "ItemCode", unCodigo));
             Assert.Equal(new[] { "Sin nombre" }, Apoyo.Filas("ARTICULOS", "NOMBRE", unCodigo));
@@ -211,7 +209,7 @@ namespace Pruebas
         [Fact]
         public void DesdeSapUnaTablaDeUsuarioYUnSocioConSuEnumeracion()
         {
-            string unCodigo = "DM-" + C;
+            string unCodigo = "DM-" + Apoyo.Corrida;
             ControladorIntegracion.ConectarCompania();
             UserTable unaTabla = ConexionVO.Compania.UserTables.Item("MARCAS");
             unaTabla.Code = unCodigo;
@@ -235,7 +233,7 @@ namespace Pruebas
         [Fact]
         public void DesdeSapElEcoDeUnaEscrituraEnSapSeOmiteUnaVez()
         {
-            string unCodigo = "DE-" + C;
+            string unCodigo = "DE-" + Apoyo.Corrida;
             Assert.Equal("true", Controlador.Sincronizar(Apoyo.Articulo("ART-ADD", unCodigo, "Clavo", "01"))["Resultado"]);
             Assert.False(Apoyo.DesdeSap("oItems", "ART-SAP-ADD", "ItemCode", unCodigo));
             Assert.Empty(Apoyo.Filas("ARTICULOS", "NOMBRE", unCodigo));
@@ -246,7 +244,7 @@ namespace Pruebas
         [Fact]
         public void DesdeSapLasFallasSeRegistranYNoDejanFilas()
         {
-            string unCodigo = "DF-" + C;
+            string unCodigo = "DF-" + Apoyo.Corrida;
             ArticuloEnSap(unCodigo);
             // A key that maps to no column rolls the whole insert back
             Exception unError = Assert.ThrowsAny<Exception>(() => Apoyo.DesdeSap("oItems", "ART-SAP-ADD", "Otra", unCodigo));
@@ -276,7 +274,7 @@ namespace Pruebas
         [Fact]
         public void CancelarYActualizarCampoUsuarioDelWrapper()
         {
-            string unCodigo = "WC-" + C;
+            string unCodigo = "WC-" + Apoyo.Corrida;
             Controlador.Sincronizar(Apoyo.Articulo("ART-ADD", unCodigo, "Perno", "01"));
             ControladorIntegracion.ConectarCompania();
             oItems unWrapper = new oItems();
@@ -300,13 +298,13 @@ namespace Pruebas
         [Fact]
         public void UnWrapperQueFaltaSeGeneraYDaLosMismosResultados()
         {
-            string unaCarpeta = Path.Combine(Path.GetTempPath(), "Librerias-" + C) + "/";
+            string unaCarpeta = Path.Combine(Path.GetTempPath(), "Librerias-" + Apoyo.Corrida) + "/";
             XmlDocument unaConfiguracion = new XmlDocument();
             unaConfiguracion.Load(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile);
             ((XmlElement)unaConfiguracion.SelectSingleNode("//add[@key='LibreriasObjetos']")).SetAttribute("value", unaCarpeta);
             AppDomainSetup unaPreparacion = new AppDomainSetup();
             unaPreparacion.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory;
-            unaPreparacion.ConfigurationFile = Path.Combine(Path.GetTempPath(), "Generado-" + C + ".config");
+            unaPreparacion.ConfigurationFile = Path.Combine(Path.GetTempPath(), "Generado-" + Apoyo.Corrida + ".config");
             unaConfiguracion.Save(unaPreparacion.ConfigurationFile);
             AppDomain unDominio = AppDomain.CreateDomain("Generado", null, unaPreparacion);
             unDominio.DoCallBack(ConWrapperGenerado);
@@ -324,7 +322,7 @@ namespace Pruebas
         /// <summary>User fields, an item added and read back from SAP into the external database.</summary>
         private static void ConWrapperGenerado()
         {
-            string unCodigo = "WG-" + AppDomain.CurrentDomain.FriendlyName.Length + C;
+            string unCodigo = "WG-" + AppDomain.CurrentDomain.FriendlyName.Length + Apoyo.Corrida;
             ControladorIntegracion.ConectarCompania();
             string unResultado = string.Join(",", Controlador.ObtenerCamposUsuario("oItems", "Items").Select(c => c.Nombre))
                 + " " + Controlador.Sincronizar(Apoyo.Articulo("ART-ADD", unCodigo, "Tornillo", "01", "02"))["Resultado"];
